@@ -31,9 +31,9 @@ namespace RuntimeCoreNet
       DxCheckErrorNativeCall(errorInfoHandle, out errorInfo);
       errorInfoHandle = System.IntPtr.Zero;
       string message = RuntimeCoreNet.GeneratedWrappers.Interop.ConvertString(errorInfo);
-      // The handler always throws, so throwOnFailure does not stop the throw; callers passing
-      // false still get an ArcGISDirectXException.
-      if (_dxErrorHandler != null)
+      // The handler always throws, so callers passing throwOnFailure false only read and free
+      // the error.
+      if (throwOnFailure && _dxErrorHandler != null)
         _dxErrorHandler(message ?? "Unknown DirectX Error");
     }
     #endregion
@@ -282,8 +282,8 @@ namespace RuntimeCoreNet
 
       if (_weakRefToInterfaceFromSetLockSurfaceRequestCallback != null)
       {
-        // Unregister errors are checked with throwOnFailure false, but the handler still throws on
-        // any error.
+        // Unregister errors are checked with throwOnFailure false, so they are read and freed
+        // without throwing.
         CoreRT_DxState_setLockRequestedCallback(DxStateHandle, null, out errorInfoHandle);
         DxCheckError(errorInfoHandle, false);
         CoreRT_DxState_setUnlockRequestedCallback(DxStateHandle, null, out errorInfoHandle);

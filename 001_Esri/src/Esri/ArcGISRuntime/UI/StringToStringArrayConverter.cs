@@ -71,9 +71,8 @@ namespace Esri.ArcGISRuntime.UI
         {
           if (builder.Length > 0)
             builder.Append(',');
-          // Words are written as they are; commas are not escaped, so a word holding a comma
-          // splits into two words when read back.
-          builder.Append(word);
+          // A word's comma is written as "&#44;", which ConvertFrom reads back as a comma.
+          builder.Append(word?.Replace(",", "&#44;"));
         }
         return builder.ToString();
       }
