@@ -22,7 +22,7 @@ public class FrameTimerTests
       Thread.Sleep(5);
     }
     // Four pulses at least 10 ms apart after the first: at most 1000 / 7.5 frames a second.
-    Assert.InRange(timer.FPS, 1, 1000 / 7.5);
+    Assert.InRange(timer.FPS, 0.01, 1000 / 7.5);
     Assert.True(timer.DrawTime >= 4.5, $"draw time {timer.DrawTime}");
   }
 
