@@ -31,6 +31,8 @@ public class ConverterTests
     var numbers = (ObservableCollection<int>)converter.ConvertFrom("1,x,,3");
     Assert.Equal(new[] { 1, 3 }, numbers);
     Assert.Equal("1,3", converter.ConvertTo(numbers, typeof(string)));
+    Assert.True(converter.CanConvertFrom(typeof(ObservableCollection<string>)));
+    Assert.Equal(new[] { 1, 3 }, converter.ConvertFrom(new ObservableCollection<string> { "1", "3" }));
   }
 
   [Fact]

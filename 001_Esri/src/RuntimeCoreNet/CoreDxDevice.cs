@@ -64,15 +64,19 @@ namespace RuntimeCoreNet
       DxStateHandle = dx_state;
     }
     /// <summary>
-    /// The base handle is destroyed first, then the drawing state; if both fail, the state's error
-    /// overwrites the device's error in errorInfoHandle.
+    /// The base handle is destroyed first, then the drawing state; if both fail, the device's error
+    /// is handed out in errorInfoHandle and the state's is read and freed.
     /// </summary>
     protected override void PrivateDestroyHandle(out System.IntPtr errorInfoHandle)
     {
       base.PrivateDestroyHandle(out errorInfoHandle);
       if (DxStateHandle != System.IntPtr.Zero)
       {
-        DxDestroyNativeCall(DxStateHandle, out errorInfoHandle);
+        DxDestroyNativeCall(DxStateHandle, out System.IntPtr stateErrorInfoHandle);
+        if (errorInfoHandle == System.IntPtr.Zero)
+          errorInfoHandle = stateErrorInfoHandle;
+        else
+          DxCheckError(stateErrorInfoHandle, false);
       }
       // Cleared even when already zero, so a second destroy skips the native call.
       DxStateHandle = System.IntPtr.Zero;

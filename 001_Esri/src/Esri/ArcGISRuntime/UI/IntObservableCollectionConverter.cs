@@ -22,8 +22,7 @@ namespace Esri.ArcGISRuntime.UI
     /// <inheritdoc />
     public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
     {
-      // Accepts ObservableCollection<string>, yet ConvertFrom reads only strings and returns null
-      // for any other value.
+      // Accepts ObservableCollection<string>; ConvertFrom reads its items as comma text.
       return sourceType == typeof(string) || sourceType == typeof(ObservableCollection<string>);
     }
 
@@ -36,7 +35,10 @@ namespace Esri.ArcGISRuntime.UI
     /// <inheritdoc />
     public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
     {
-      // A non-string value becomes null here and gives null rather than an exception.
+      // A collection of strings is read as its items joined by commas; any other non-string value
+      // becomes null here and gives null rather than an exception.
+      if (value is ObservableCollection<string> strings)
+        value = string.Join(",", strings);
       return ConvertFromStringInternal(value as string);
     }
 
