@@ -53,14 +53,14 @@ namespace RuntimeCoreNet
     public CoreDxDevice(CoreGeoView coreGeoView, bool forceSoftwareRendering = false) : base(System.IntPtr.Zero)
     {
       System.IntPtr dx_state;
-      System.IntPtr owns_native_copy;
+      System.IntPtr device;
       // Only CoreMapView gets a surface without a depth buffer; every other view type gets one.
       bool createWithDepthBuffer = !(coreGeoView is CoreMapView);//createWithDepthBuffer = true for every view except CoreMapView
-      DxCreateNativeCall(out owns_native_copy, out dx_state, coreGeoView.Handle, createWithDepthBuffer, forceSoftwareRendering, out System.IntPtr errorInfoHandle);
+      DxCreateNativeCall(out device, out dx_state, coreGeoView.Handle, createWithDepthBuffer, forceSoftwareRendering, out System.IntPtr errorInfoHandle);
       // Checked before SetHandle so a create error throws before the object takes ownership of a
       // half-made device.
       DxCheckError(errorInfoHandle, true);
-      SetHandle(owns_native_copy);
+      SetHandle(device);
       DxStateHandle = dx_state;
     }
     /// <summary>
