@@ -55,7 +55,7 @@ namespace RuntimeCoreNet
       System.IntPtr dx_state;
       System.IntPtr device;
       // Only CoreMapView gets a surface without a depth buffer; every other view type gets one.
-      bool createWithDepthBuffer = !(coreGeoView is CoreMapView);//createWithDepthBuffer = true for every view except CoreMapView
+      bool createWithDepthBuffer = !(coreGeoView is CoreMapView);
       DxCreateNativeCall(out device, out dx_state, coreGeoView.Handle, createWithDepthBuffer, forceSoftwareRendering, out System.IntPtr errorInfoHandle);
       // Checked before SetHandle so a create error throws before the object takes ownership of a
       // half-made device.
@@ -256,10 +256,9 @@ namespace RuntimeCoreNet
     /// </summary>
     internal static int GetDxRenderingMode(CoreDxDevice device)
     {
-      int result = 0;
       // A null device gives a zero handle.
       System.IntPtr deviceHandle = device != null ? device.DxStateHandle : System.IntPtr.Zero;
-      CoreRT_DxState_getDxRenderingMode(deviceHandle, out result, out System.IntPtr errorInfoHandle);
+      CoreRT_DxState_getDxRenderingMode(deviceHandle, out int result, out System.IntPtr errorInfoHandle);
       DxCheckError(errorInfoHandle, true);
       return result;
     }
